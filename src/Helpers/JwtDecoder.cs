@@ -1,0 +1,23 @@
+using System.IdentityModel.Tokens.Jwt;
+
+namespace IxriNia.Helpers
+{
+    public class JwtDecoder
+    {
+        /// <summary>
+        /// Reads the stored token without validating its signature or lifetime; an absent token is
+        /// the empty string, which ReadJwtToken rejects.
+        /// </summary>
+        public static async Task<string?> ExtractEmailFromToken()
+        {
+            var handler = new JwtSecurityTokenHandler();
+            var token = await UserDataHelper.GetUserDataAsync("accessToken");
+            var jsonToken = handler.ReadJwtToken(token);
+
+            // Returns the value of the first claim with this type; a token without that claim
+            // leaves emailClaim null.
+            var emailClaim = jsonToken.Claims.FirstOrDefault(claim => claim.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/emailaddress");
+            return emailClaim.Value;
+        }
+    }
+}
