@@ -59,7 +59,7 @@ namespace IxriNia.Commands
             foreach (var domain in domains)
             {
                 // A null domain_name fails AddRow.
-                table.AddRow(domain.tCustomer_plan_site_domain_id.ToString(), domain.domain_name, domain.active ? "Active" : "Isactive", domain.main_domain ? "Main" : "");
+                table.AddRow(domain.tCustomer_plan_site_domain_id.ToString(), domain.domain_name, domain.active ? "Active" : "Inactive", domain.main_domain ? "Main" : "");
             }
 
             AnsiConsole.Write(table);
