@@ -41,7 +41,7 @@ public class RepositoryTests
         Cli.Run("pull", "-p", path);
         Assert.Contains("No changes detected to push.", Cli.Run("push", "Nothing", "-p", path));
         var comment = $"New page {Guid.NewGuid()}";
-        File.WriteAllText(Path.Combine(path, "about.html"), "<h1>About</h1>");
+        File.WriteAllText(Path.Combine(path, "about.html"), $"<h1>{comment}</h1>");
 
         Assert.Contains("Commit and push operations completed successfully!", Cli.Run("push", comment, "-p", path));
 
