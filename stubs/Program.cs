@@ -123,14 +123,14 @@ app.Map("/customers/{companyId:int}/{siteId:int}.git/{**rest}", async (HttpConte
     var output = backend.StandardOutput.BaseStream;
     for (var line = ReadLine(output); line != ""; line = ReadLine(output))
     {
-        var (name, value) = (line[..line.IndexOf(':')], line[(line.IndexOf(':') + 1)..].Trim());
-        if (name == "Status")
+        var field = line.Split(':', 2);
+        if (field[0] == "Status")
         {
-            context.Response.StatusCode = int.Parse(value[..3]);
+            context.Response.StatusCode = int.Parse(field[1].Trim()[..3]);
         }
         else
         {
-            context.Response.Headers[name] = value;
+            context.Response.Headers[field[0]] = field[1].Trim();
         }
     }
     await output.CopyToAsync(context.Response.Body);

@@ -31,7 +31,7 @@ public static class Cli
         return start;
     }
 
-    public static string SignIn(string email = "anna@example.com", string password = "anna-pass") => Run("login", email, password);
+    public static string SignIn(string password = "anna-pass") => Run("login", "anna@example.com", password);
 }
 
 /// <summary>
