@@ -32,7 +32,7 @@ namespace IxriNia.Commands
                 return 0;
             }
             // The stored site id comes from set site; domains are listed for that site only.
-            var currentSite = await UserDataHelper.GetUserDataAsync("currentSite");
+            var currentSite = await UserDataHelper.GetUserDataAsync(UserDataKeyConstant.CurrentSite);
             if (string.IsNullOrEmpty(currentSite))
             {
                 AnsiConsole.MarkupLine("[red]Please select a site first, with 'set site Y' command[/]");

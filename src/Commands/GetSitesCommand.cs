@@ -33,7 +33,7 @@ namespace IxriNia.Commands
                 AnsiConsole.MarkupLine("[red]Status is not valid, allowed values: active,inactive,all[/]");
                 return 0;
             }
-            var currentCompany = await UserDataHelper.GetUserDataAsync("currentCompany");
+            var currentCompany = await UserDataHelper.GetUserDataAsync(UserDataKeyConstant.CurrentCompany);
             if (string.IsNullOrEmpty(currentCompany))
             {
                 AnsiConsole.MarkupLine("[red]Set current company, with 'set company Y' command[/]");

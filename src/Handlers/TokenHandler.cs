@@ -12,7 +12,7 @@ namespace IxriNia.Handlers
         /// </summary>
         protected async override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var token = await UserDataHelper.GetUserDataAsync("accessToken");
+            var token = await UserDataHelper.GetUserDataAsync(UserDataKeyConstant.AccessToken);
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             var response = await base.SendAsync(request, cancellationToken);
             // A 401 becomes an exception, so callers never see an Unauthorized response object.

@@ -11,7 +11,7 @@ namespace IxriNia.Helpers
         public static async Task<string?> ExtractEmailFromToken()
         {
             var handler = new JwtSecurityTokenHandler();
-            var token = await UserDataHelper.GetUserDataAsync("accessToken");
+            var token = await UserDataHelper.GetUserDataAsync(UserDataKeyConstant.AccessToken);
             var jsonToken = handler.ReadJwtToken(token);
 
             // Returns the value of the first claim with this type; a token without that claim
