@@ -21,38 +21,31 @@ namespace IxriNia.Clients
         {
             var response = await _httpClient.GetAsync($"Command/get-companies/{status}");
 
-            var result = await response.Content.ReadFromJsonAsync<ApiResult<GetCompaniesResponseDto>>();
-            return result;
+            return await response.Content.ReadFromJsonAsync<ApiResult<GetCompaniesResponseDto>>();
         }
 
         public async Task<ApiResult<bool>> CheckPersonPermissionForCompanyAsync(int companyId)
         {
             var response = await _httpClient.GetAsync($"Command/check-person-permission-for-company/{companyId}");
-            var result = await response.Content
-                .ReadFromJsonAsync<ApiResult<bool>>();
-            return result;
+            return await response.Content.ReadFromJsonAsync<ApiResult<bool>>();
         }
 
         public async Task<ApiResult<GetSitesResponseDto>> GetSitesAsync(int companyId, string status)
         {
             var response = await _httpClient.GetAsync($"Command/get-sites/{companyId}/{status}");
-            var result =
-                await response.Content.ReadFromJsonAsync<ApiResult<GetSitesResponseDto>>();
-            return result;
+            return await response.Content.ReadFromJsonAsync<ApiResult<GetSitesResponseDto>>();
         }
 
         public async Task<ApiResult<bool>> CheckPersonPermissionForSiteAsync(int siteId)
         {
             var response = await _httpClient.GetAsync($"Command/check-person-permission-for-site/{siteId}");
-            var result = await response.Content.ReadFromJsonAsync<ApiResult<bool>>();
-            return result;
+            return await response.Content.ReadFromJsonAsync<ApiResult<bool>>();
         }
 
         public async Task<ApiResult<GetDomainsResponseDto>> GetDomainsAsync(int siteId, string status)
         {
             var response = await _httpClient.GetAsync($"Command/get-domains/{siteId}/{status}");
-            var result = await response.Content.ReadFromJsonAsync<ApiResult<GetDomainsResponseDto>>();
-            return result;
+            return await response.Content.ReadFromJsonAsync<ApiResult<GetDomainsResponseDto>>();
         }
 
         /// <summary>
@@ -62,8 +55,7 @@ namespace IxriNia.Clients
         public async Task<ApiResult<GetGitlabTokenResponseDto>> GetGitlabTokenAsync(int siteId)
         {
             var response = await _httpClient.GetAsync($"Command/get-gitlab-token/{siteId}");
-            var result = await response.Content.ReadFromJsonAsync<ApiResult<GetGitlabTokenResponseDto>>();
-            return result;
+            return await response.Content.ReadFromJsonAsync<ApiResult<GetGitlabTokenResponseDto>>();
         }
     }
 }
