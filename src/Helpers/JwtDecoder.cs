@@ -1,4 +1,5 @@
 using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
 
 namespace IxriNia.Helpers
 {
@@ -16,7 +17,7 @@ namespace IxriNia.Helpers
 
             // Returns the value of the first claim with this type; a token without that claim
             // leaves emailClaim null.
-            var emailClaim = jsonToken.Claims.FirstOrDefault(claim => claim.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/emailaddress");
+            var emailClaim = jsonToken.Claims.FirstOrDefault(claim => claim.Type == ClaimTypes.Email);
             return emailClaim.Value;
         }
     }
