@@ -28,12 +28,12 @@ public class LocalRepositoryTests
     [Fact]
     public void History_lists_the_newest_commits()
     {
-        var path = MakeRepository("first", "second", "third");
+        var path = MakeRepository("first", "second [draft]", "third");
 
         var output = Cli.Run("history", "-p", path, "-n", "2");
 
         Assert.Contains("third", output);
-        Assert.Contains("second", output);
+        Assert.Contains("second [draft]", output);
         Assert.DoesNotContain("first", output);
     }
 
@@ -44,17 +44,17 @@ public class LocalRepositoryTests
         Assert.Contains("No changes detected.", Cli.Run("diff", "-p", path));
 
         File.AppendAllText(Path.Combine(path, "first.txt"), " changed");
-        File.WriteAllText(Path.Combine(path, "added.txt"), "new");
+        File.WriteAllText(Path.Combine(path, "[id].txt"), "new");
         var output = Cli.Run("diff", "-p", path);
 
         Assert.Matches("first.txt .*Modified \\(Workdir\\)", output);
-        Assert.Matches("added.txt .*New \\(Workdir\\)", output);
+        Assert.Matches("\\[id].txt .*New \\(Workdir\\)", output);
     }
 
     [Fact]
     public void Revert_makes_a_new_commit_that_undoes_one()
     {
-        var path = MakeRepository("first", "second", "third");
+        var path = MakeRepository("first", "second [draft]", "third");
         string sha;
         using (var repo = new Repository(path))
         {
@@ -64,9 +64,10 @@ public class LocalRepositoryTests
         var output = Cli.Run("revert", sha[..7], "-p", path);
 
         Assert.Contains($"Successfully reverted commit {sha[..7]}", output);
+        Assert.Contains("Commit Message: second [draft]", output);
         using var reverted = new Repository(path);
-        Assert.Equal("Revert \"second\"", reverted.Head.Tip.MessageShort);
-        Assert.False(File.Exists(Path.Combine(path, "second.txt")));
+        Assert.Equal("Revert \"second [draft]\"", reverted.Head.Tip.MessageShort);
+        Assert.False(File.Exists(Path.Combine(path, "second [draft].txt")));
         Assert.True(File.Exists(Path.Combine(path, "third.txt")));
     }
 

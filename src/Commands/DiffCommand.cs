@@ -67,7 +67,7 @@ namespace IxriNia.Commands
                         _ => "[grey]Unknown[/]"
                     };
 
-                    table.AddRow(entry.FilePath, statusText);
+                    table.AddRow(Markup.Escape(entry.FilePath), statusText);
                 }
 
                 AnsiConsole.Write(table);
@@ -76,7 +76,7 @@ namespace IxriNia.Commands
             {
                 // Any failure, including a path that is not a repository, lands here and exits
                 // with -1.
-                AnsiConsole.MarkupLine($"[red] Company repo has error, please contact administrator : {ex.Message}[/]");
+                AnsiConsole.MarkupLine($"[red] Company repo has error, please contact administrator : {Markup.Escape(ex.Message)}[/]");
                 return -1;
             }
             finally

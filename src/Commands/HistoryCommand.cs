@@ -56,9 +56,9 @@ namespace IxriNia.Commands
                     // keeps the author's own offset but does not print it.
                     table.AddRow(
                         commit.Sha.Substring(0, 7),
-                        commit.Author.Name,
+                        Markup.Escape(commit.Author.Name),
                         commit.Author.When.ToString("yyyy-MM-dd HH:mm:ss"),
-                        commit.MessageShort
+                        Markup.Escape(commit.MessageShort)
                     );
                 }
 
@@ -67,7 +67,7 @@ namespace IxriNia.Commands
             }
             catch (Exception ex)
             {
-                AnsiConsole.MarkupLine($"[red]Error accessing repository: {ex.Message}[/]");
+                AnsiConsole.MarkupLine($"[red]Error accessing repository: {Markup.Escape(ex.Message)}[/]");
                 return -1;
             }
             finally

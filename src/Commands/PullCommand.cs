@@ -108,7 +108,7 @@ namespace IxriNia.Commands
             }
             catch (Exception ex)
             {
-                AnsiConsole.MarkupLine("[red] Company repo has error, please contact administrator : " + ex.Message +
+                AnsiConsole.MarkupLine("[red] Company repo has error, please contact administrator : " + Markup.Escape(ex.Message) +
                                        "[/]");
             }
 

@@ -58,12 +58,12 @@ namespace IxriNia.Commands
                 }
 
                 AnsiConsole.MarkupLine($"[green]Successfully reverted commit {commit.Sha.Substring(0, 7)}[/]");
-                AnsiConsole.MarkupLine($"Commit Message: {commit.MessageShort}");
+                AnsiConsole.MarkupLine($"Commit Message: {Markup.Escape(commit.MessageShort)}");
                 AnsiConsole.MarkupLine("[yellow]If you want to push the changes to the remote repository, run the 'push' command.[/]");
             }
             catch (Exception ex)
             {
-                AnsiConsole.MarkupLine($"[red]Error reverting commit: {ex.Message}[/]");
+                AnsiConsole.MarkupLine($"[red]Error reverting commit: {Markup.Escape(ex.Message)}[/]");
                 return -1;
             }
             finally
