@@ -45,10 +45,14 @@ public class LocalRepositoryTests
 
         File.AppendAllText(Path.Combine(path, "first.txt"), " changed");
         File.WriteAllText(Path.Combine(path, "[id].txt"), "new");
+        File.WriteAllText(Path.Combine(path, ".gitignore"), "bin/");
+        Directory.CreateDirectory(Path.Combine(path, "bin"));
+        File.WriteAllText(Path.Combine(path, "bin", "build.dll"), "ignored");
         var output = Cli.Run("diff", "-p", path);
 
         Assert.Matches("first.txt .*Modified \\(Workdir\\)", output);
         Assert.Matches("\\[id].txt .*New \\(Workdir\\)", output);
+        Assert.DoesNotContain("bin/", output);
     }
 
     [Fact]

@@ -32,7 +32,8 @@ namespace IxriNia.Commands
                 var options = new StatusOptions
                 {
                     DetectRenamesInIndex = true,
-                    DetectRenamesInWorkDir = true
+                    DetectRenamesInWorkDir = true,
+                    IncludeIgnored = false
                 };
 
                 var status = repo.RetrieveStatus(options);
