@@ -15,7 +15,7 @@ public class AccountTests
         Assert.Contains("Wrong email or password", Cli.SignIn(password: "wrong"));
         Assert.Contains("Expired Access Token", Cli.Run("get", "companies"));
 
-        Cli.SignIn();
+        Assert.Contains("Password:", Cli.SignInAtThePrompt());
 
         Assert.Contains("Total 2 companies founds", Cli.Run("get", "companies"));
     }

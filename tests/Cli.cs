@@ -32,6 +32,24 @@ public static class Cli
     }
 
     public static string SignIn(string password = "anna-pass") => Run("login", "anna@example.com", password);
+
+    /// <summary>
+    /// Signs in with the password left off the command line and typed at the prompt, in a terminal
+    /// that script(1) makes, since the prompt needs one.
+    /// </summary>
+    public static string SignInAtThePrompt()
+    {
+        var start = new ProcessStartInfo("script", ["-qec", "dotnet IxriNia.dll login anna@example.com", "/dev/null"])
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory
+        };
+        using var program = Process.Start(start)!;
+        program.StandardInput.WriteLine("anna-pass");
+        program.StandardInput.Close();
+        var output = program.StandardOutput.ReadToEnd();
+        program.WaitForExit();
+        return output;
+    }
 }
 
 /// <summary>

@@ -14,8 +14,8 @@ namespace IxriNia.Commands
             [Description("Your email")]
             public string email { get; set; }
 
-            [CommandArgument(1, "<password>")]
-            [Description("Your password")]
+            [CommandArgument(1, "[password]")]
+            [Description("Your password; asked for when left out, so that it stays out of the shell history")]
             public string password { get; set; }
         }
 
@@ -31,6 +31,7 @@ namespace IxriNia.Commands
         /// </summary>
         public override async Task<int> ExecuteAsync(CommandContext context, Settings settings)
         {
+            settings.password ??= AnsiConsole.Prompt(new TextPrompt<string>("Password:").Secret());
             var apiResult = await _apiAuthClient.LoginAsync(settings.email, settings.password);
 
             if (apiResult.IsSuccess)
