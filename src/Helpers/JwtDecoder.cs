@@ -15,10 +15,10 @@ namespace IxriNia.Helpers
             var token = await UserDataHelper.GetUserDataAsync(UserDataKeyConstant.AccessToken);
             var jsonToken = handler.ReadJwtToken(token);
 
-            // Returns the value of the first claim with this type; a token without that claim
-            // leaves emailClaim null.
+            // Returns the value of the first claim with this type, or null for a token without
+            // that claim.
             var emailClaim = jsonToken.Claims.FirstOrDefault(claim => claim.Type == ClaimTypes.Email);
-            return emailClaim.Value;
+            return emailClaim?.Value;
         }
     }
 }
