@@ -98,9 +98,9 @@ namespace IxriNia.Commands
                 // Check unpushed commits
                 var localBranch = repo.Branches["main"];
                 var remoteBranch = repo.Branches["origin/main"];
-                // Any tip difference counts as unpushed, including when the remote branch is
-                // ahead. It needs "origin/main" to exist locally.
-                bool hasUnpushedCommits = localBranch.Tip.Sha != remoteBranch.Tip.Sha;
+                // Only commits that "origin/main" lacks count as unpushed, not a remote branch that
+                // is ahead. It needs "origin/main" to exist locally.
+                bool hasUnpushedCommits = repo.ObjectDatabase.CalculateHistoryDivergence(localBranch.Tip, remoteBranch.Tip).AheadBy > 0;
 
                 bool hasUncommittedChanges = repoStatus.IsDirty;
 
